@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using HighBlueHeader_NS;
 using EventArgsLibrary;
-using EventArgs = EventArgsLibrary.EventArgs;
 using Utilities;
 using MessageDecoder;
 using MessageProcessor;
@@ -89,7 +88,13 @@ namespace DataExtractor_NS
 
         public void ResetExtractionTimeStamps()
         {
-            
+            processor.LastGyroTimeStamp = 0;
+            processor.LastLightTimeStamp = 0;
+            processor.LastMagTimeStamp = 0;
+            processor.LastPPSTimeStampNS = 0;
+            processor.LastAccelTimeStamp = 0;
+            processor.LastTemperatureTimeStamp = 0;
+            processor.LastPressureTimeStamp = 0;
         }
 
         public void ResetVirtualTimeStamp()

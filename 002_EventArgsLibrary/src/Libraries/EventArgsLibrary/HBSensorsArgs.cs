@@ -8,6 +8,10 @@ namespace EventArgsLibrary
     public class QHBSensorConfigArgs : EventArgs
     {
         /// <summary>
+        /// Type du capteur
+        /// </summary>
+        public Constants.SensorType sensorType;
+        /// <summary>
         /// Identifiant du capteur
         /// </summary>
         public byte id;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Utilities;
 
 namespace EventArgsLibrary
 {
@@ -11,6 +13,15 @@ namespace EventArgsLibrary
         /// Intervalle de temps entre deux relevés de données de la carte d'acquisition
         /// </summary>
         public double deltaT;
+        /// <summary>
+        /// Echantillons de chaque voie (temps, valeur normalisée)
+        /// </summary>
+        public List<PointD> chan1Samples;
+        public List<PointD> chan2Samples;
+        public List<PointD> chan3Samples;
+        public List<PointD> chan4Samples;
+        public List<PointD> chan5Samples;
+        public List<PointD> chan6Samples;
     }
 
     /// <summary>
@@ -26,7 +37,7 @@ namespace EventArgsLibrary
     /// </summary>
     public class QHBIMUDataArgs : EventArgs
     {
-
+        public IMUData data;
     }
 
     /// <summary>
@@ -34,7 +45,7 @@ namespace EventArgsLibrary
     /// </summary>
     public class QHBXYZDataArgs : EventArgs
     {
-
+        public SensorXYZData data;
     }
 
     /// <summary>
@@ -42,7 +53,7 @@ namespace EventArgsLibrary
     /// </summary>
     public class QHBLightDataArgs : EventArgs
     {
-
+        public LightData data;
     }
 
     /// <summary>
@@ -50,7 +61,7 @@ namespace EventArgsLibrary
     /// </summary>
     public class QHBPressureDataArgs : EventArgs
     {
-
+        public PressureData data;
     }
 
     /// <summary>
@@ -58,7 +69,7 @@ namespace EventArgsLibrary
     /// </summary>
     public class QHBTemperatureDataArgs : EventArgs
     {
-
+        public TemperatureData data;
     }
 
     /// <summary>
@@ -66,7 +77,7 @@ namespace EventArgsLibrary
     /// </summary>
     public class QHBGPSDataArgs : EventArgs
     {
-
+        public GPSDatas datas;
     }
 
     /// <summary>
