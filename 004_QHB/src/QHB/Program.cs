@@ -101,11 +101,13 @@ namespace QHB
                 qhbInterface = new QHBInterface();
                 qhbInterface.Loaded += RegisterQHBInterfaceEvents;
                 qhbInterface.ShowDialog();
+                lock (ExitLock) Monitor.Pulse(ExitLock);   // window closed: end the program
             });
             t1.SetApartmentState(ApartmentState.STA);
             t1.Start();
 
             recorderSplitterThread.SetApartmentState(ApartmentState.STA);
+            recorderSplitterThread.IsBackground = true;
             recorderSplitterThread.Start();
         }
 

@@ -42,5 +42,28 @@ namespace Utilities
         {
             return raw * (double)scale / 32768;
         }
+
+        static double HzToMel(double f)
+        {
+            return 2595 * Math.Log10(1 + f / 700);
+        }
+
+        /// <summary>
+        /// Spectre en échelle Mel : pour chaque fréquence freqs[i], la puissance à la fréquence dont la valeur Mel
+        /// est à la même fraction de la plage Mel que freqs[i] de la plage linéaire (inverse de MelLabelProvider.FormatLabel)
+        /// </summary>
+        public static double[] ExtractMelSpectrum(double[] freqs, double[] power, int zeroPaddingFactor)
+        {
+            double maxFreq = freqs[freqs.Length - 1];
+            double maxMel = HzToMel(maxFreq);
+            double[] melSpectrum = new double[freqs.Length];
+            for (int i = 0; i < freqs.Length; i++)
+            {
+                double freq = 700 * (Math.Pow(10, freqs[i] / maxFreq * maxMel / 2595) - 1);  // back to frequency Hertz
+                int index = (int)Math.Round(freq / maxFreq * (power.Length - 1));
+                melSpectrum[i] = power[index];
+            }
+            return melSpectrum;
+        }
     }
 }

@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using EventArgsLibrary;
 using FftSharp.Windows;
 using SciChart.Charting.Model.DataSeries;
-using SciChart.Charting.Visuals.PaletteProviders;
 using SciChart.Data.Model;
 using SciChart.Examples.ExternalDependencies.Data;
 using Utilities;
@@ -80,6 +79,7 @@ namespace WpfSpectrumAnalyzerControlNS
  
             threadHandling.SetApartmentState(ApartmentState.STA);
             threadHandling.Priority = ThreadPriority.Lowest;
+            threadHandling.IsBackground = true;
             threadHandling.Start();
         }
 
