@@ -262,7 +262,7 @@ namespace WpfSpectrumAnalyzerControlNS
 
                     var fftComplexSpectrum = FftSharp.FFT.ForwardReal(realTemporalSerie);
                     Console.WriteLine($"FFT Spectrum time: {sw.ElapsedMilliseconds:D2} ms");
-                    var fftPowerSpectrum   = FftSharp.FFT.Power(fftComplexSpectrum, true);
+                    var fftPowerSpectrum   = FftSharp.FFT.Power(fftComplexSpectrum, false);
                     var fftFrequencyScale  = FftSharp.FFT.FrequencyScale(fftPowerSpectrum.Length, samplingFrequency, true);
                     var fftMelSpectrum     = Toolbox.ExtractMelSpectrum(fftFrequencyScale, fftPowerSpectrum, ZeroPaddingFactor);
                     sw.Stop();
