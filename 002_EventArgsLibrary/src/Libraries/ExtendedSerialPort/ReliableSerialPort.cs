@@ -20,7 +20,7 @@ namespace ExtendedSerialPort
         public ReliableSerialPort(string portName, int baudRate, Parity parity, int dataBits, StopBits stopBits)
             : base(portName, baudRate, parity, dataBits, stopBits)
         {
-            timerConnection.Elapsed += (s, e) => TryToConnect();
+            timerConnection.Elapsed += (s, e) => Open();
             StartTryingToConnect();
         }
 
@@ -32,24 +32,20 @@ namespace ExtendedSerialPort
             timerConnection.Start();
         }
 
-        private void TryToConnect()
-        {
-            try
-            {
-                Open();
-            }
-            catch (Exception)
-            {
-                timerConnection.Start();
-            }
-        }
-
         /// <summary>
-        /// Ouvre le port et lance la lecture continue
+        /// Ouvre le port et lance la lecture continue ; en cas d'échec, retente toutes les secondes
         /// </summary>
         public new void Open()
         {
-            base.Open();
+            try
+            {
+                base.Open();
+            }
+            catch (Exception)
+            {
+                StartTryingToConnect();
+                return;
+            }
             timerConnection.Stop();
             Stream stream = openedStream = BaseStream;
             IsSerialPortConnected = true;
