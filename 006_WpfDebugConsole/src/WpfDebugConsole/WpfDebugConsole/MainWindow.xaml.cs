@@ -497,7 +497,7 @@ namespace WpfDebugConsole
                             {
                                 using (StreamWriter file = new StreamWriter(debugLogfilename, true))
                                 {
-                                    file.Write(run.Text + run2.Text + logText);
+                                    file.Write(str + run2.Text + logText);
                                 }
                             }
 
@@ -553,7 +553,6 @@ namespace WpfDebugConsole
                                 if (printSupervisorTask == true)
                                 {
                                     produceOutput = true;
-                                    paragraphConsole.Inlines.Add(run);
                                     paragraphConsole.Inlines.Add(run2);
                                     run = new Run();
 
@@ -583,7 +582,7 @@ namespace WpfDebugConsole
                             {
                                 using (StreamWriter file = new StreamWriter(debugLogfilename, true))
                                 {
-                                    file.Write(run.Text + run2.Text + logText);
+                                    file.Write(str + run2.Text + logText);
                                 }
                             }
                             if (checkBoxDefilementAuto.IsChecked == true)
@@ -664,7 +663,7 @@ namespace WpfDebugConsole
                                 {
                                     using (StreamWriter file = new StreamWriter(debugLogfilename, true))
                                     {
-                                        file.Write(run.Text + run2.Text + logText);
+                                        file.Write(run.Text + run2.Text);
                                     }
                                 }
                                 if (checkBoxDefilementAuto.IsChecked == true)
@@ -746,7 +745,7 @@ namespace WpfDebugConsole
                             labelSupNextState.Content = "NEXT STATE: " + nextRecordState.ToString();
 
                             checkBoxSynchronizeGPSTime.IsChecked = Convert.ToBoolean(flags2 >> 1 & 0x01);
-                            checkBoxWakeUpOnMag.IsChecked = Convert.ToBoolean(flags2);
+                            checkBoxWakeUpOnMag.IsChecked = Convert.ToBoolean(flags2 & 0x01);
 
                             checkBoxSupIsLedDisabled.IsChecked = Convert.ToBoolean(flags >> 1 & 0x01);
                             checkBoxSupIsSleep.IsChecked = Convert.ToBoolean(flags >> 2 & 0x01);
