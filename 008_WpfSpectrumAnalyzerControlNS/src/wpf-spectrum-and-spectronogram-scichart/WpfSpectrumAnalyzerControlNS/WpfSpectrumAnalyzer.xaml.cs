@@ -155,7 +155,7 @@ namespace WpfSpectrumAnalyzerControlNS
                         dataSerieIndex = (int)((FFTWindowSize - 1) - startIndex);
                         isASerieActive = false;
 
-                        SeriesforFFT.Enqueue((double[])realTemporalSerieA.Clone());
+                        lock (SeriesforFFT) SeriesforFFT.Enqueue((double[])realTemporalSerieA.Clone());
                     }
                 }
                 else
@@ -169,7 +169,7 @@ namespace WpfSpectrumAnalyzerControlNS
                         dataSerieIndex = (int)((FFTWindowSize - 1) - startIndex);
                         isASerieActive = true;
 
-                        SeriesforFFT.Enqueue((double[])realTemporalSerieB.Clone());
+                        lock (SeriesforFFT) SeriesforFFT.Enqueue((double[])realTemporalSerieB.Clone());
                     }
                 }
             }
@@ -181,8 +181,12 @@ namespace WpfSpectrumAnalyzerControlNS
         {
             if (SeriesforFFT.Count > 0)
             {
-                while (SeriesforFFT.Count > 1) SeriesforFFT.Dequeue();  // Take new samplings and forget old
-                var data = SeriesforFFT.Dequeue();
+                double[] data;
+                lock (SeriesforFFT)
+                {
+                    while (SeriesforFFT.Count > 1) SeriesforFFT.Dequeue();  // Take new samplings and forget old
+                    data = SeriesforFFT.Dequeue();
+                }
                 ComputeFFT(data);
                 UpdateSpectrumAnalyzer();
             }
@@ -236,28 +240,30 @@ namespace WpfSpectrumAnalyzerControlNS
             {
                 lock (this)
                 {
-                    // Apply the FFT Window and compute stop time calculation
+                    // Apply the FFT Window to the samples, not to the zero padding, and compute stop time calculation
+                    var samples = realTemporalSerie.Take((int)FFTWindowSize).ToArray();
                     switch (FFTWindowTypeSelected)
                     {
 
                         case FFTWindowType.Hamming:
                             var hamming = new Hamming();
-                            hamming.ApplyInPlace(realTemporalSerie, false);
+                            hamming.ApplyInPlace(samples, false);
                             break;
 
                         case FFTWindowType.Hann:
                             var hanning = new Hanning();
-                            hanning.ApplyInPlace(realTemporalSerie, false);
+                            hanning.ApplyInPlace(samples, false);
                             break;
 
                         case FFTWindowType.BlackmanHarris:
                             var blackman = new Blackman();
-                            blackman.ApplyInPlace(realTemporalSerie, false);
+                            blackman.ApplyInPlace(samples, false);
                             break;
 
                         default:
                             break;
                     }
+                    Array.Copy(samples, realTemporalSerie, samples.Length);
                     Console.WriteLine($"FFT Windowing time: {sw.ElapsedMilliseconds:D2} ms");
 
                     var fftComplexSpectrum = FftSharp.FFT.ForwardReal(realTemporalSerie);
@@ -292,9 +298,9 @@ namespace WpfSpectrumAnalyzerControlNS
         ///<summary> Method used to update the sciChart Spectrum Analyzer UI </summary>
         public void UpdateSpectrumAnalyzer()
         {
-            SpectrumAnalyzerSeries.DataSeries = _xyDataSeries;
             SpectrumAnalyzerSeries.Dispatcher.BeginInvoke(DispatcherPriority.Background, (Action)(() =>
             {
+                SpectrumAnalyzerSeries.DataSeries = _xyDataSeries;
                 SpectrumAnalyzerSeries.InvalidateVisual();
             }));
         }
