@@ -87,7 +87,7 @@ namespace QHB.Tests
             Assert.Equal(new[] { 0.5, -1, 0 }, audio.chan1Samples.Take(3).Select(p => p.Y));
             Assert.Equal(new[] { -0.25, 0 }, audio.chan2Samples.Take(2).Select(p => p.Y));
             Assert.Equal(1 / 16000.0, audio.chan1Samples[1].X - audio.chan1Samples[0].X, 9);
-            Assert.Equal("<data><Accel TimeStamp=\"40\" ACCX=\"4\" ACCY=\"0\" ACCZ=\"-4\" /><Pressure TimeStamp=\"41\" PRESS=\"2.5\" /><GPS_PPS TimeStampNS=\"70\" /></data>",
+            Assert.Equal("<data><Accel ID=\"0\" TimeStamp=\"40\" ACCX=\"4\" ACCY=\"0\" ACCZ=\"-4\" /><Pressure ID=\"0\" TimeStamp=\"41\" PRESS=\"2.5\" /><GPS_PPS TimeStampNS=\"70\" /></data>",
                 xmlDoc.OuterXml);
         }
 

@@ -28,6 +28,10 @@ namespace XMLManager
         {
             XmlElement node = doc.CreateElement("Accel");
             XmlAttribute attr;
+
+            attr = doc.CreateAttribute("ID");
+            attr.Value = id.ToString();
+            node.Attributes.Append(attr);
             
             attr = doc.CreateAttribute("TimeStamp");
             attr.Value = timeStamp.ToString();
@@ -53,6 +57,10 @@ namespace XMLManager
             XmlElement node = doc.CreateElement("Gyro");
             XmlAttribute attr;
 
+            attr = doc.CreateAttribute("ID");
+            attr.Value = id.ToString();
+            node.Attributes.Append(attr);
+
             attr = doc.CreateAttribute("TimeStamp");
             attr.Value = timeStamp.ToString();
             node.Attributes.Append(attr);
@@ -76,6 +84,10 @@ namespace XMLManager
         {
             XmlElement node = doc.CreateElement("Mag");
             XmlAttribute attr;
+
+            attr = doc.CreateAttribute("ID");
+            attr.Value = id.ToString();
+            node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("TimeStamp");
             attr.Value = timeStamp.ToString();
@@ -101,6 +113,10 @@ namespace XMLManager
             XmlElement node = doc.CreateElement("Pressure");
             XmlAttribute attr;
 
+            attr = doc.CreateAttribute("ID");
+            attr.Value = id.ToString();
+            node.Attributes.Append(attr);
+
             attr = doc.CreateAttribute("TimeStamp");
             attr.Value = timeStamp.ToString();
             node.Attributes.Append(attr);
@@ -117,6 +133,10 @@ namespace XMLManager
             XmlElement node = doc.CreateElement("Temperature");
             XmlAttribute attr;
 
+            attr = doc.CreateAttribute("ID");
+            attr.Value = id.ToString();
+            node.Attributes.Append(attr);
+
             attr = doc.CreateAttribute("TimeStamp");
             attr.Value = timeStamp.ToString();
             node.Attributes.Append(attr);
@@ -132,6 +152,10 @@ namespace XMLManager
         {
             XmlElement node = doc.CreateElement("Light");
             XmlAttribute attr;
+
+            attr = doc.CreateAttribute("ID");
+            attr.Value = id.ToString();
+            node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("TimeStamp");
             attr.Value = timeStamp.ToString();
