@@ -71,7 +71,7 @@ namespace QHB.Tests
         {
             Receive(Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, Accel(10, 16384, -8192, 0)),
                 Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, SensorRT(SensorType.GYRO, 3, 16, 11, 0x40, 0x00, 0x00, 0x00, 0xC0, 0x00)),
-                Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, SensorRT(SensorType.MAG, 3, 16, 12, 0x00, 0x40, 0x00, 0x00, 0x00, 0xC0)),
+                Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, SensorRT(SensorType.MAG, 3, 16, 12, 0x40, 0x00, 0x00, 0x00, 0xC0, 0x00)),
                 Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, SensorRT(SensorType.LIGHT, 2, 16, 13, 0x01, 0x02, 0x03, 0x04)),
                 Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, SensorRT(SensorType.PRESSURE, 1, 32, 14000, BitConverter.GetBytes(1013.25f))),
                 Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, SensorRT(SensorType.TEMPERATURE, 1, 32, 15000, BitConverter.GetBytes(12.5f))));
@@ -87,6 +87,20 @@ namespace QHB.Tests
             Assert.Equal(new[] { 14, 1013.25 }, new[] { pressure.timeStamp, pressure.pressure });
             TemperatureData temperature = (TemperatureData)received[5];
             Assert.Equal(new[] { 15, 12.5 }, new[] { temperature.timeStamp, temperature.temperature });
+        }
+
+        [Fact]
+        public void MessageCounterCountsSensorMessagesEverySecond()
+        {
+            int imu = 0, odometry = 0;
+            processor.OnMessageCounterEvent += (s, e) => { imu += e.nbMessageIMU; odometry += e.nbMessageOdometry; };
+            Receive(Frame((int)CommandFromRespi.OUTPUT_SENSOR_DATA, (byte)SensorType.IMU, 9, 16, 2, 9, 0, 0, 0, 0),
+                Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, Accel(50, 1, 1, 1)),
+                Frame((int)CommandFromRespi.OUTPUT_SENSOR_RT_DATA, Accel(51, 1, 1, 1)));
+
+            for (int i = 0; i < 30 && imu + odometry < 3; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal(new[] { 1, 2 }, new[] { imu, odometry });
         }
 
         [Fact]

@@ -173,6 +173,7 @@ namespace MessageProcessor
                         break;
 
                     case (short)Constants.CommandFromRespi.OUTPUT_SENSOR_DATA:
+                        nbMessageIMUReceived++;
                         List<Data> rawIMUsamples = new List<Data>();
                         Constants.SensorType imuSensor = (Constants.SensorType)(payload[0]);
                         byte nbAxesIMU = (payload[1]);
@@ -267,6 +268,7 @@ namespace MessageProcessor
                         break;
 
                     case (short)Constants.CommandFromRespi.OUTPUT_SENSOR_RT_DATA:
+                        nbMessageSpeedReceived++;
 
                         if (resetTimeStamp)
                         {
@@ -402,12 +404,18 @@ namespace MessageProcessor
                                             byte res8 = (byte)(scale / 8);
 
                                             arr16 = payload.GetRange(17 + i * nbOctetParEchantillonOdo, res8);
+                                            if (BitConverter.IsLittleEndian)
+                                                Array.Reverse(arr16);
                                             xyzMag.X = BitConverter.ToInt16(arr16, 0);
 
                                             arr16 = payload.GetRange(17 + res8 + i * nbOctetParEchantillonOdo, res8);
+                                            if (BitConverter.IsLittleEndian)
+                                                Array.Reverse(arr16);
                                             xyzMag.Y = BitConverter.ToInt16(arr16, 0);
 
                                             arr16 = payload.GetRange(17 + 2 * res8 + i * nbOctetParEchantillonOdo, res8);
+                                            if (BitConverter.IsLittleEndian)
+                                                Array.Reverse(arr16);
                                             xyzMag.Z = BitConverter.ToInt16(arr16, 0);
 
                                             OnMagDataFromQHB(Toolbox.Normalize(xyzMag, sr, scale));
