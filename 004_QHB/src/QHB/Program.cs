@@ -33,6 +33,8 @@ namespace QHB
         static QHBInterface qhbInterface;
 
         static XmlDocument xmlDoc;
+        //lock of xmlDoc: sensor data are written from the device thread while an acquisition stop saves the document
+        static object XmlLock = new object();
         static string additionnalDatasPath;
 
         static Thread t1;
@@ -179,6 +181,7 @@ namespace QHB
             }
             else if (!acquisitionStatus.start && lastArg.start)
             {
+                acquisitionStatus = lastArg;   // stop with the running acquisition's settings: its files are closed and saved
                 StopAcquisition();
             }
             else { StopAcquisition(); }
@@ -214,7 +217,7 @@ namespace QHB
             if (acquisitionStatus.saveAdditionnalDatas)
             {
                 additionnalDatasPath = qhbInterface.recordingDirectory + "\\QHB_" + dt.Year.ToString() + "-" + dt.Month.ToString("D2") + "-" + dt.Day.ToString("D2") + "_" + dt.Hour.ToString("D2") + "-" + dt.Minute.ToString("D2") + "-" + dt.Second.ToString("D2") + ".XML";
-                xmlDoc = XmlManager.CreateXMLDocument();
+                lock (XmlLock) xmlDoc = XmlManager.CreateXMLDocument();
             }
 
             //generate Start message
@@ -236,12 +239,16 @@ namespace QHB
                 wavSaver.ActualizeAndCloseFile();
             }
 
-            if(acquisitionStatus.saveAdditionnalDatas)
+            lock (XmlLock)
             {
-                if(xmlDoc != null)
+                if(acquisitionStatus.saveAdditionnalDatas)
                 {
-                    xmlDoc.Save(additionnalDatasPath);
+                    if(xmlDoc != null)
+                    {
+                        xmlDoc.Save(additionnalDatasPath);
+                    }
                 }
+                xmlDoc = null;   // the next data go to the next acquisition's document, if any
             }
 
             //generate Stop message
@@ -271,49 +278,49 @@ namespace QHB
         /// <param name="data"></param>
         private static void WriteAccelDataToXMLDoc(object sender, QHBXYZDataArgs data)
         {
-            if (xmlDoc != null)
+            lock (XmlLock) if (xmlDoc != null)
             {
                 xmlDoc.DocumentElement.AppendChild(XmlManager.AddAccelData(0, data.data.timeStamp, data.data.X, data.data.Y, data.data.Z, xmlDoc));
             }
         }
         private static void WriteGyroDataToXMLDoc(object sender, QHBXYZDataArgs data)
         {
-            if (xmlDoc != null)
+            lock (XmlLock) if (xmlDoc != null)
             {
                 xmlDoc.DocumentElement.AppendChild(XmlManager.AddGyroData(0, data.data.timeStamp, data.data.X, data.data.Y, data.data.Z, xmlDoc));
             }
         }
         private static void WriteMagDataToXMLDoc(object sender, QHBXYZDataArgs data)
         {
-            if (xmlDoc != null)
+            lock (XmlLock) if (xmlDoc != null)
             {
                 xmlDoc.DocumentElement.AppendChild(XmlManager.AddMagData(0, data.data.timeStamp, data.data.X, data.data.Y, data.data.Z, xmlDoc));
             }
         }   
         private static void WritePressureDataToXMLDoc(object sender, QHBPressureDataArgs data)
         {
-            if (xmlDoc != null)
+            lock (XmlLock) if (xmlDoc != null)
             {
                 xmlDoc.DocumentElement.AppendChild(XmlManager.AddPressureData(0, data.data.timeStamp, data.data.pressure, xmlDoc));
             }
         }
         private static void WriteLightDataToXMLDoc(object sender, QHBLightDataArgs data)
         {
-            if (xmlDoc != null)
+            lock (XmlLock) if (xmlDoc != null)
             {
                 xmlDoc.DocumentElement.AppendChild(XmlManager.AddLightData(0, data.data.timeStamp, data.data.ch0, data.data.ch1, xmlDoc));
             }
         }
         private static void WriteGPSDataToXMLDoc(object sender, QHBGPSDataArgs data)
         {
-            if (xmlDoc != null)
+            lock (XmlLock) if (xmlDoc != null)
             {
                 xmlDoc.DocumentElement.AppendChild(XmlManager.AddGPSData(data.datas.dateOfFix, data.datas.fix, data.datas.fixQuality, data.datas.latitude, data.datas.latitudeDirection, data.datas.longitude, data.datas.longitudeDirection, data.datas.speed, data.datas.angle, data.datas.altitude, data.datas.satellites, data.datas.antenna, xmlDoc));
             }
         }
         private static void WriteGPSPPSToXMLDoc(object sender, DoubleEventArgs data)
         {
-            if (xmlDoc != null)
+            lock (XmlLock) if (xmlDoc != null)
             {
                 xmlDoc.DocumentElement.AppendChild(XmlManager.AddGPSPPS(data.Value, xmlDoc));
             }

@@ -55,18 +55,26 @@ namespace WpfQHB_Interface
 
         private void buttonStartStop_Click(object sender, RoutedEventArgs e)
         {
-            acqParameters = new AcqParametersArgs()
+            try
             {
-                start = !acqParameters.start,
-                samplingFrequency = int.Parse(textBoxSamplingFrequency.Text),
-                chanCount = int.Parse(textBoxChanCount.Text),
-                resolution = int.Parse(textBoxResolution.Text),
-                filterSel = byte.Parse(textBoxFilter.Text),
-                fileDurationMinutes = int.Parse(textBoxFileDuration.Text),
-                saveWAVFile = checkBoxSaveWAV.IsChecked == true,
-                saveAdditionnalDatas = checkBoxSaveAdditionnalDatas.IsChecked == true,
-                outputAudio = checkBoxOutputAudio.IsChecked == true
-            };
+                acqParameters = new AcqParametersArgs()
+                {
+                    start = !acqParameters.start,
+                    samplingFrequency = int.Parse(textBoxSamplingFrequency.Text),
+                    chanCount = int.Parse(textBoxChanCount.Text),
+                    resolution = int.Parse(textBoxResolution.Text),
+                    filterSel = byte.Parse(textBoxFilter.Text),
+                    fileDurationMinutes = int.Parse(textBoxFileDuration.Text),
+                    saveWAVFile = checkBoxSaveWAV.IsChecked == true,
+                    saveAdditionnalDatas = checkBoxSaveAdditionnalDatas.IsChecked == true,
+                    outputAudio = checkBoxOutputAudio.IsChecked == true
+                };
+            }
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+            {
+                MessageBox.Show("Invalid acquisition setting: " + ex.Message, "Acquisition", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                return;
+            }
             buttonStartStop.Content = acqParameters.start ? "Stop" : "Start";
             // Program garde et modifie l'instance reçue : elle lui est propre
             OnStartStopFromInterfaceEvent?.Invoke(this, acqParameters.Copy());
@@ -113,13 +121,23 @@ namespace WpfQHB_Interface
 
         private void buttonConfigureSensor_Click(object sender, RoutedEventArgs e)
         {
-            OnConfigureSensorFromInterfaceEvent?.Invoke(this, new QHBSensorConfigArgs()
+            QHBSensorConfigArgs config;
+            try
             {
-                sensorType = (SensorType)comboBoxSensorType.SelectedItem,
-                id = byte.Parse(textBoxSensorId.Text),
-                rangeScale = float.Parse(textBoxSensorRange.Text),
-                samplingFreq = float.Parse(textBoxSensorFrequency.Text)
-            });
+                config = new QHBSensorConfigArgs()
+                {
+                    sensorType = (SensorType)comboBoxSensorType.SelectedItem,
+                    id = byte.Parse(textBoxSensorId.Text),
+                    rangeScale = float.Parse(textBoxSensorRange.Text),
+                    samplingFreq = float.Parse(textBoxSensorFrequency.Text)
+                };
+            }
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+            {
+                MessageBox.Show("Invalid sensor setting: " + ex.Message, "Sensor", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                return;
+            }
+            OnConfigureSensorFromInterfaceEvent?.Invoke(this, config);
         }
 
         /// <summary>
