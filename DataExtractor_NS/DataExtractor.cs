@@ -42,7 +42,7 @@ namespace DataExtractor_NS
             processor.OnLightDataFromQHBGeneratedEvent += new EventHandler<QHBLightDataArgs>(OnNewLightDataFromExtractor);
             processor.OnPressureDataFromQHBGeneratedEvent += new EventHandler<QHBPressureDataArgs>(OnNewPressureDataFromExtractor);
             processor.OnTemperatureDataFromQHBGeneratedEvent+= new EventHandler<QHBTemperatureDataArgs>(OnNewTemperatureDataFromExtractor);
-            processor.OnGPSDataFromQHBGeneratedEvent += new EventHandler<QHBGPSDataArgs>(OnNewGPSeDataFromExtractor);
+            processor.OnGPSDataFromQHBGeneratedEvent += new EventHandler<QHBGPSDataArgs>(OnNewGPSDataFromExtractor);
             processor.OnGPSPPSFromQHBGeneratedEvent += new EventHandler<DoubleEventArgs>(OnNewGPSPPSFromExtractor);
 
 
@@ -126,7 +126,7 @@ namespace DataExtractor_NS
             outputBuffer = new byte[blockSize];
 
             int counter = 0;
-            long maxByteBlocSize = 0;
+            long maxNbSamplePerChannel = 0;
             switch (chanCount)
             {
                 case 1:
@@ -137,9 +137,9 @@ namespace DataExtractor_NS
                     break;
 
                 case 2:
-                    maxByteBlocSize = blockSize / (chanCount * resolution / 8);
+                    maxNbSamplePerChannel = blockSize / (chanCount * resolution / 8);
                     int index = 0;
-                    while (counter < maxByteBlocSize)
+                    while (counter < maxNbSamplePerChannel)
                     {
                         switch (resolution)
                         {
@@ -175,9 +175,9 @@ namespace DataExtractor_NS
                     break;
 
                 case 3:
-                    maxByteBlocSize = blockSize / (chanCount * resolution / 8);
+                    maxNbSamplePerChannel = blockSize / (chanCount * resolution / 8);
                     int index1 = 0;
-                    while (counter < maxByteBlocSize)
+                    while (counter < maxNbSamplePerChannel)
                     {
                         switch (resolution)
                         {
@@ -219,9 +219,9 @@ namespace DataExtractor_NS
                     break;
 
                 case 4:
-                    maxByteBlocSize = blockSize / (chanCount * resolution / 8);
+                    maxNbSamplePerChannel = blockSize / (chanCount * resolution / 8);
                     int index2 = 0;
-                    while (counter < maxByteBlocSize)
+                    while (counter < maxNbSamplePerChannel)
                     {
                         switch (resolution)
                         {
@@ -269,9 +269,9 @@ namespace DataExtractor_NS
                     break;
 
                 case 5:
-                    maxByteBlocSize = blockSize / (chanCount * resolution / 8);
+                    maxNbSamplePerChannel = blockSize / (chanCount * resolution / 8);
                     int index3 = 0;
-                    while (counter < maxByteBlocSize)
+                    while (counter < maxNbSamplePerChannel)
                     {
                         switch (resolution)
                         {
@@ -325,9 +325,9 @@ namespace DataExtractor_NS
                     break;
 
                 case 6:
-                    maxByteBlocSize = blockSize / (chanCount * resolution / 8);
+                    maxNbSamplePerChannel = blockSize / (chanCount * resolution / 8);
                     int index4 = 0;
-                    while (counter < maxByteBlocSize)
+                    while (counter < maxNbSamplePerChannel)
                     {
                         switch (resolution)
                         {
@@ -408,14 +408,14 @@ namespace DataExtractor_NS
             int maxNbOfSamplePerChannel = 64800 / ((int)this._chanCount * (int)this._resolution / 8);
             QHBAudioDatasArgs audioDatas = new QHBAudioDatasArgs();
             audioDatas.deltaT = 1 / this._samplingFrequency;
-            byte timestamp = rawBuffer[0];                                                                   // Type de timestamp de la trame
+            byte timestampType = rawBuffer[0];                                                                   // Type de timestamp de la trame
 
             int offset = 2 + 729;                                                                            // Les samples ont toujours le meme offset de 731 octets du debut de la trame
             int decalage = 1;                                                                                // Debut des données additionnelles dans la trame en fonction du type de timestamp
 
             double timestampValue = 0;
-            if (timestamp == 1) decalage = 1;
-            else if (timestamp >= 2)                                                                         // Timestamp encodé sur 8 octets
+            if (timestampType == 1) decalage = 1;
+            else if (timestampType >= 2)                                                                         // Timestamp encodé sur 8 octets
             { 
                 decalage = 11;
                 byte[] buffer = rawBuffer.GetRange(2, 8);
@@ -471,26 +471,26 @@ namespace DataExtractor_NS
                                     audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, Convert.ToDouble((sbyte)rawBuffer[offset + maxNbOfSamplePerChannel + j]) / 128));
                                     break;
                                 case 2:
-                                    short chan1Short = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]); 
-                                    double chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    short value16 = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]); 
+                                    double adu16 = (double)value16 / 32768;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu16));
                                     
 
                                     break;
                                 case 3:
-                                    int chan1UInt24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    double chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual , chan1Double24));
+                                    int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    double adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual , adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608 ;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual , chan1Double24));
+                                    value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608 ;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual , adu24));
                                     break;
                             }
                             this.timeStampVirtual += audioDatas.deltaT;
@@ -512,34 +512,34 @@ namespace DataExtractor_NS
                                     audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, Convert.ToDouble((sbyte)rawBuffer[offset + 2 * maxNbOfSamplePerChannel + j]) / 128));
                                     break;
                                 case 2:
-                                    short chan1Short = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * 2]); 
-                                    double chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    short value16 = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * 2]); 
+                                    double adu16 = (double)value16 / 32768;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu16));
                                     
                                     break;
                                 case 3:
-                                    int chan1UInt24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    double chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    double adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     break;
                             }
@@ -563,43 +563,43 @@ namespace DataExtractor_NS
                                     audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, Convert.ToDouble((sbyte)rawBuffer[offset + 3 * maxNbOfSamplePerChannel + j]) / 128));
                                     break;
                                 case 2:
-                                    short chan1Short = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]); 
-                                    double chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    short value16 = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]); 
+                                    double adu16 = (double)value16 / 32768;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
                                     break;
                                 case 3:
-                                    int chan1UInt24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    double chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    double adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     break;
                             }
@@ -625,52 +625,52 @@ namespace DataExtractor_NS
                                     audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, Convert.ToDouble((sbyte)rawBuffer[offset + 4 * maxNbOfSamplePerChannel + j]) / 128));
                                     break;
                                 case 2:
-                                    short chan1Short = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]); 
-                                    double chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    short value16 = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]); 
+                                    double adu16 = (double)value16 / 32768;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
                                     break;
                                 case 3:
-                                    int chan1UInt24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    double chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    double adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     break;
                             }
@@ -698,61 +698,61 @@ namespace DataExtractor_NS
                                     audioDatas.chan6Samples.Add(new PointD(this.timeStampVirtual, Convert.ToDouble((sbyte)rawBuffer[offset + 5 * maxNbOfSamplePerChannel + j]) / 128));
                                     break;
                                 case 2:
-                                    short chan1Short = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]); 
-                                    double chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    short value16 = (short)(rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]); 
+                                    double adu16 = (double)value16 / 32768;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
-                                    chan1Short = (short)(rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
-                                    chan1Double = (double)chan1Short / 32768;
-                                    audioDatas.chan6Samples.Add(new PointD(this.timeStampVirtual, chan1Double));
+                                    value16 = (short)(rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte]);
+                                    adu16 = (double)value16 / 32768;
+                                    audioDatas.chan6Samples.Add(new PointD(this.timeStampVirtual, adu16));
 
                                     break;
                                 case 3:
-                                    int chan1UInt24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    double chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    double adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
-                                    chan1UInt24 = rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (chan1UInt24 > 8388608) chan1UInt24 -= 16777216;
-                                    chan1Double24 = (double)chan1UInt24 / 8388608;
-                                    audioDatas.chan6Samples.Add(new PointD(this.timeStampVirtual, chan1Double24));
+                                    value24 = rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
+                                    if (value24 > 8388608) value24 -= 16777216;
+                                    adu24 = (double)value24 / 8388608;
+                                    audioDatas.chan6Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     break;
                             }
@@ -852,7 +852,7 @@ namespace DataExtractor_NS
                 tempEvent(this, data);
         }
         public event EventHandler<QHBGPSDataArgs> OnNewGPSDataFromExtractorGeneratedEvent;
-        public virtual void OnNewGPSeDataFromExtractor(object sender, QHBGPSDataArgs data)
+        public virtual void OnNewGPSDataFromExtractor(object sender, QHBGPSDataArgs data)
         {
             EventHandler<QHBGPSDataArgs> tempEvent = OnNewGPSDataFromExtractorGeneratedEvent;
             if (tempEvent != null)

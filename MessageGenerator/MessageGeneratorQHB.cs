@@ -15,7 +15,7 @@ namespace MessageGenerator
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        public void GenerateMessageSartStop (Object sender, AcqParametersArgs e)
+        public void GenerateMessageStartStop (Object sender, AcqParametersArgs e)
         {
             Byte[] aux = new byte[BoardUnitConfigConstants.CONFIGURATION_SIZE_CMD_INIT_STOP];
 

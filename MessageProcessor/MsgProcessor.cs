@@ -123,7 +123,7 @@ namespace MessageProcessor
             lock (lockProcessDecodedMessage)
             {
                 UInt32 ts = 0;
-                byte[] arrU32;
+                byte[] bytes;
                 switch (command)
                 {
                     case (short)Constants.CommandToRespi.INPUT_AUDIO_PACKET:
@@ -143,7 +143,7 @@ namespace MessageProcessor
                         int hour = payload[9];
                         int minute = payload[0 + 10];
                         int second = payload[0 + 11];
-                        byte[] strUid = payload.GetRange(12, 8);
+                        byte[] uid = payload.GetRange(12, 8);
                         bool isRecording = payload[12 + 8] != 0;
                         UInt32 spiPacketReceived = (UInt32)((payload[(12 + 12)]) | (payload[(12 + 11)] << 8) | (payload[(12 + 10)] << 16) | (payload[(12 + 9)] << 24));
                         UInt16 fWVersion = 0;
@@ -163,7 +163,7 @@ namespace MessageProcessor
                         {
                         }
 
-                        OnSOnStatusFromQHBGenerated(sF, nbChan, res, boardTime, strUid, isRecording, spiPacketReceived, fWVersion, battVoltage);
+                        OnStatusFromQHB(sF, nbChan, res, boardTime, uid, isRecording, spiPacketReceived, fWVersion, battVoltage);
 
                         break;
 
@@ -181,15 +181,15 @@ namespace MessageProcessor
                         byte scaleIMU = (payload[3]);
                         byte srIMU = (payload[4]);
 
-                        arrU32 = payload.GetRange(5, 2);
-                        ushort sampleCountLastTs = arrU32.GetUInt16();
-                        arrU32 = payload.GetRange(7, 2);
-                        ushort nbSampleIMU = arrU32.GetUInt16();
+                        bytes = payload.GetRange(5, 2);
+                        ushort sampleCountLastTs = bytes.GetUInt16();
+                        bytes = payload.GetRange(7, 2);
+                        ushort nbSampleIMU = bytes.GetUInt16();
 
                         for (int i = 0, nbOctetParEchantillon = 4 + (resIMU * srIMU) / 8; i < nbSampleIMU && payloadLength >= nbOctetParEchantillon * i + 9; i++)
                         {
-                            arrU32 = payload.GetRange(9 + i * nbOctetParEchantillon, 4);
-                            ts = arrU32.GetUInt32();
+                            bytes = payload.GetRange(9 + i * nbOctetParEchantillon, 4);
+                            ts = bytes.GetUInt32();
                             if (ts > lastTimeStamp)
                             {
                                 lastTimeStamp = ts;
@@ -286,13 +286,13 @@ namespace MessageProcessor
                         byte nbAxes = (payload[1]);
                         byte resSensor = (payload[2]);
 
-                        arrU32 = payload.GetRange(3, 4);
-                        float sr = arrU32.GetFloat();
+                        bytes = payload.GetRange(3, 4);
+                        float sr = bytes.GetFloat();
 
                         byte scale = (payload[7]);
 
-                        arrU32 = payload.GetRange(8, 4);
-                        float executionPeriod = arrU32.GetFloat();
+                        bytes = payload.GetRange(8, 4);
+                        float executionPeriod = bytes.GetFloat();
 
                         ushort nbSample = (ushort)payload[12];
 
@@ -302,8 +302,8 @@ namespace MessageProcessor
                         {
                             try
                             {
-                                arrU32 = payload.GetRange(13 + i * nbOctetParEchantillonOdo, 4);
-                                ts = arrU32.GetUInt32();
+                                bytes = payload.GetRange(13 + i * nbOctetParEchantillonOdo, 4);
+                                ts = bytes.GetUInt32();
                             }
                             catch
                             {
@@ -342,21 +342,21 @@ namespace MessageProcessor
                                             xyz.timeStamp = ts;
 
                                             byte res8 = (byte)(scale / 8);
-                                            arrU32 = payload.GetRange(17 + i * nbOctetParEchantillonOdo, res8);
+                                            bytes = payload.GetRange(17 + i * nbOctetParEchantillonOdo, res8);
 
                                             if (BitConverter.IsLittleEndian)
-                                                Array.Reverse(arrU32);
-                                            xyz.X = BitConverter.ToInt16(arrU32, 0);
+                                                Array.Reverse(bytes);
+                                            xyz.X = BitConverter.ToInt16(bytes, 0);
 
-                                            arrU32 = payload.GetRange(17 + res8 + i * nbOctetParEchantillonOdo, res8);
+                                            bytes = payload.GetRange(17 + res8 + i * nbOctetParEchantillonOdo, res8);
                                             if (BitConverter.IsLittleEndian)
-                                                Array.Reverse(arrU32);
-                                            xyz.Y = BitConverter.ToInt16(arrU32, 0);
+                                                Array.Reverse(bytes);
+                                            xyz.Y = BitConverter.ToInt16(bytes, 0);
 
-                                            arrU32 = payload.GetRange(17 + 2 * res8 + i * nbOctetParEchantillonOdo, res8);
+                                            bytes = payload.GetRange(17 + 2 * res8 + i * nbOctetParEchantillonOdo, res8);
                                             if (BitConverter.IsLittleEndian)
-                                                Array.Reverse(arrU32);
-                                            xyz.Z = BitConverter.ToInt16(arrU32, 0);
+                                                Array.Reverse(bytes);
+                                            xyz.Z = BitConverter.ToInt16(bytes, 0);
 
                                             OnAccelDataFromQHB(Toolbox.Normalize(xyz, sr, scale));
                                         }
@@ -435,8 +435,8 @@ namespace MessageProcessor
                                             byte res8 = (byte)(scale / 8);
                                             try
                                             {
-                                                arrU32 = payload.GetRange(17 + i * nbOctetParEchantillonOdo, res8);
-                                                tData.temperature = BitConverter.ToSingle(arrU32, 0);
+                                                bytes = payload.GetRange(17 + i * nbOctetParEchantillonOdo, res8);
+                                                tData.temperature = BitConverter.ToSingle(bytes, 0);
 
                                                 OnTemperatureDataFromQHB(tData);
                                             }
@@ -459,8 +459,8 @@ namespace MessageProcessor
                                             pData.timeStamp = ts / (double)1000;
 
                                             byte res8 = (byte)(scale / 8);
-                                            arrU32 = payload.GetRange(17 + i * nbOctetParEchantillonOdo, res8);
-                                            pData.pressure = arrU32.GetFloat();
+                                            bytes = payload.GetRange(17 + i * nbOctetParEchantillonOdo, res8);
+                                            pData.pressure = bytes.GetFloat();
 
                                             OnPressureDataFromQHB(pData);
                                         }
@@ -539,10 +539,10 @@ namespace MessageProcessor
 
                     case (short)Constants.CommandFromRespi.OUTPUT_GPS_PPS:
 
-                        arrU32 = payload.GetRange(0, 8);
+                        bytes = payload.GetRange(0, 8);
                         if (BitConverter.IsLittleEndian)
-                            Array.Reverse(arrU32);
-                        double currentPPSTimeStampNs = BitConverter.ToUInt64(arrU32, 0);
+                            Array.Reverse(bytes);
+                        double currentPPSTimeStampNs = BitConverter.ToUInt64(bytes, 0);
                         currentPPSTimeStampNs *= 10; //unit is 10 ns
                         if (currentPPSTimeStampNs > lastPPSTimeStampNs)
                         {
@@ -558,7 +558,7 @@ namespace MessageProcessor
 
         //////////////Events///////////
         public event System.EventHandler<EventArgsLibrary.QHBStatusEventArgs> OnStatusFromQHBGeneratedEvent;
-        public virtual void OnSOnStatusFromQHBGenerated(UInt32 samplingFreq, int nbChan, int res, DateTime boardTime, byte[] uuid, bool isRecording, UInt32 spiPacketReceived, UInt16 fwVersion, UInt16 battVoltage)
+        public virtual void OnStatusFromQHB(UInt32 samplingFreq, int nbChan, int res, DateTime boardTime, byte[] uuid, bool isRecording, UInt32 spiPacketReceived, UInt16 fwVersion, UInt16 battVoltage)
         {
             EventHandler<QHBStatusEventArgs> raiseEvent = OnStatusFromQHBGeneratedEvent;
 

@@ -37,7 +37,7 @@ namespace QHB
         static object XmlLock = new object();
         static string additionnalDatasPath;
 
-        static Thread t1;
+        static Thread interfaceThread;
         static Thread recorderSplitterThread = recorderSplitterThread = new Thread(() =>
         {   
             while (true)
@@ -98,15 +98,15 @@ namespace QHB
         /// </summary>
         private static void StartInterface()
         {
-            t1 = new Thread(() =>
+            interfaceThread = new Thread(() =>
             {
                 qhbInterface = new QHBInterface();
                 qhbInterface.Loaded += RegisterQHBInterfaceEvents;
                 qhbInterface.ShowDialog();
                 lock (ExitLock) Monitor.Pulse(ExitLock);   // window closed: end the program
             });
-            t1.SetApartmentState(ApartmentState.STA);
-            t1.Start();
+            interfaceThread.SetApartmentState(ApartmentState.STA);
+            interfaceThread.Start();
 
             recorderSplitterThread.SetApartmentState(ApartmentState.STA);
             recorderSplitterThread.IsBackground = true;
@@ -221,7 +221,7 @@ namespace QHB
             }
 
             //generate Start message
-            msgGenerator.GenerateMessageSartStop(null, acquisitionStatus);
+            msgGenerator.GenerateMessageStartStop(null, acquisitionStatus);
             qhbInterface.ResetOscillo();
             ResetTimeStamp(null, null);
         }
@@ -252,7 +252,7 @@ namespace QHB
             }
 
             //generate Stop message
-            msgGenerator.GenerateMessageSartStop(null, acquisitionStatus);
+            msgGenerator.GenerateMessageStartStop(null, acquisitionStatus);
         }
 
         /// <summary>

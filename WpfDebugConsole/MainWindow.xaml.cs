@@ -266,7 +266,7 @@ namespace WpfDebugConsole
         }
         public void ProcessDecodedMessage(Int16 command, UInt16 payloadLength, byte[] payload)
         {
-            byte[] time;
+            byte[] bytes;
             switch (command)
             {
                 case (int)MsgFunctions.GetConfiguration:
@@ -294,46 +294,46 @@ namespace WpfDebugConsole
                         multiplexerNoPingCounter = 0;
                         int i = 0;
                         uart1IsEnable = BitConverter.ToBoolean(payload, i++);
-                        time = payload.GetRange(i, 4).Reverse().ToArray();
+                        bytes = payload.GetRange(i, 4).Reverse().ToArray();
                         i += 4;
-                        uart1BaudRate = BitConverter.ToUInt32(time, 0);
+                        uart1BaudRate = BitConverter.ToUInt32(bytes, 0);
                         uart1Forward = BitConverter.ToBoolean(payload, i++);
 
                         uart2IsEnable = BitConverter.ToBoolean(payload, i++);
-                        time = payload.GetRange(i, 4).Reverse().ToArray();
+                        bytes = payload.GetRange(i, 4).Reverse().ToArray();
                         i += 4;
-                        uart2BaudRate = BitConverter.ToUInt32(time, 0);
+                        uart2BaudRate = BitConverter.ToUInt32(bytes, 0);
                         uart2Forward = BitConverter.ToBoolean(payload, i++);
 
                         uart3IsEnable = BitConverter.ToBoolean(payload, i++);
-                        time = payload.GetRange(i, 4).Reverse().ToArray();
+                        bytes = payload.GetRange(i, 4).Reverse().ToArray();
                         i += 4;
-                        uart3BaudRate = BitConverter.ToUInt32(time, 0);
+                        uart3BaudRate = BitConverter.ToUInt32(bytes, 0);
                         uart3Forward = BitConverter.ToBoolean(payload, i++);
                         uart3IsFlowControl = BitConverter.ToBoolean(payload, i++);
 
                         uart5IsEnable = BitConverter.ToBoolean(payload, i++);
-                        time = payload.GetRange(i, 4).Reverse().ToArray();
+                        bytes = payload.GetRange(i, 4).Reverse().ToArray();
                         i += 4;
-                        uart5BaudRate = BitConverter.ToUInt32(time, 0);
+                        uart5BaudRate = BitConverter.ToUInt32(bytes, 0);
                         uart5IsFlowControl = BitConverter.ToBoolean(payload, i++);
-                        time = payload.GetRange(i, 4).Reverse().ToArray();
+                        bytes = payload.GetRange(i, 4).Reverse().ToArray();
                         i += 4;
-                        CurrentTimeStamp = BitConverter.ToUInt32(time, 0);
+                        CurrentTimeStamp = BitConverter.ToUInt32(bytes, 0);
 
                         flags = payload[i++];
 
-                        time = payload.GetRange(i, 2).Reverse().ToArray();
+                        bytes = payload.GetRange(i, 2).Reverse().ToArray();
                         i += 2;
-                        battVoltage = BitConverter.ToUInt16(time, 0);
+                        battVoltage = BitConverter.ToUInt16(bytes, 0);
 
-                        time = payload.GetRange(i, 4).ToArray();
+                        bytes = payload.GetRange(i, 4).ToArray();
                         i += 4;
-                        pressureFreq = BitConverter.ToSingle(time, 0);
+                        pressureFreq = BitConverter.ToSingle(bytes, 0);
 
-                        time = payload.GetRange(i, 2).Reverse().ToArray();
+                        bytes = payload.GetRange(i, 2).Reverse().ToArray();
                         i += 2;
-                        lightIntegrationTime = BitConverter.ToUInt16(time, 0);
+                        lightIntegrationTime = BitConverter.ToUInt16(bytes, 0);
                         lightGain = payload[i++];
 
                         this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
@@ -697,28 +697,28 @@ namespace WpfDebugConsole
                         byte flags2;
 
                         supervisorNoPingCounter = 0;
-                        time = payload.GetRange(0, 2).Reverse().ToArray();
-                        flags = BitConverter.ToUInt16(time, 0);
-                        time = payload.GetRange(2, 4).Reverse().ToArray();
-                        uart1BaudRate = BitConverter.ToUInt32(time, 0);
-                        time = payload.GetRange(6, 4).Reverse().ToArray();
-                        uart1ChecksumErrorCnt = BitConverter.ToUInt32(time, 0);
-                        time = payload.GetRange(10, 4).Reverse().ToArray();
-                        uart2BaudRate = BitConverter.ToUInt32(time, 0);
-                        time = payload.GetRange(14, 4).Reverse().ToArray();
-                        uart2ChecksumErrorCnt = BitConverter.ToUInt32(time, 0);
-                        time = payload.GetRange(18, 4).ToArray();
-                        accelFreq = BitConverter.ToSingle(time, 0);
+                        bytes = payload.GetRange(0, 2).Reverse().ToArray();
+                        flags = BitConverter.ToUInt16(bytes, 0);
+                        bytes = payload.GetRange(2, 4).Reverse().ToArray();
+                        uart1BaudRate = BitConverter.ToUInt32(bytes, 0);
+                        bytes = payload.GetRange(6, 4).Reverse().ToArray();
+                        uart1ChecksumErrorCnt = BitConverter.ToUInt32(bytes, 0);
+                        bytes = payload.GetRange(10, 4).Reverse().ToArray();
+                        uart2BaudRate = BitConverter.ToUInt32(bytes, 0);
+                        bytes = payload.GetRange(14, 4).Reverse().ToArray();
+                        uart2ChecksumErrorCnt = BitConverter.ToUInt32(bytes, 0);
+                        bytes = payload.GetRange(18, 4).ToArray();
+                        accelFreq = BitConverter.ToSingle(bytes, 0);
                         accelRange = payload[22];
-                        time = payload.GetRange(23, 4).ToArray();
-                        gyroFreq = BitConverter.ToSingle(time, 0);
-                        time = payload.GetRange(27, 4).ToArray();
-                        gyroScale = BitConverter.ToSingle(time, 0);
-                        time = payload.GetRange(31, 4).ToArray();
-                        magFreq = BitConverter.ToSingle(time, 0);
+                        bytes = payload.GetRange(23, 4).ToArray();
+                        gyroFreq = BitConverter.ToSingle(bytes, 0);
+                        bytes = payload.GetRange(27, 4).ToArray();
+                        gyroScale = BitConverter.ToSingle(bytes, 0);
+                        bytes = payload.GetRange(31, 4).ToArray();
+                        magFreq = BitConverter.ToSingle(bytes, 0);
                         magScale = payload[35];
-                        time = payload.GetRange(36, 4).Reverse().ToArray();
-                        timeStampCC = BitConverter.ToUInt32(time, 0);
+                        bytes = payload.GetRange(36, 4).Reverse().ToArray();
+                        timeStampCC = BitConverter.ToUInt32(bytes, 0);
                         recordState = (REC_STATE)(payload[40]);
                         nextRecordState = (REC_STATE)(payload[41]);
                         flags2 = payload[42];
@@ -895,8 +895,8 @@ namespace WpfDebugConsole
                                 networkSignalRSSIStr = "-109dBm<=RSSI<=-53dBm";
                                 break;
                         }
-                        time = payload.GetRange(6, 4).Reverse().ToArray();
-                        UInt32 fsAvailableSpace = BitConverter.ToUInt32(time, 0);
+                        bytes = payload.GetRange(6, 4).Reverse().ToArray();
+                        UInt32 fsAvailableSpace = BitConverter.ToUInt32(bytes, 0);
 
                         this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                         {
@@ -1005,7 +1005,7 @@ namespace WpfDebugConsole
                     paragraphConsole.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                     {
                         string text = Encoding.Default.GetString(payload);
-                        string str2 = text + "\n";
+                        string logText = text + "\n";
 
                         string str;
                         if (checkBoxPrintUTC.IsChecked == true)
@@ -1028,7 +1028,7 @@ namespace WpfDebugConsole
                         paragraphConsole.Inlines.Add(run);
                         run = new Run();
 
-                        run.Text = "CMD:" + command.ToString("X4") + str2;
+                        run.Text = "CMD:" + command.ToString("X4") + logText;
                         run.Foreground = Brushes.Blue;
 
                         paragraphConsole.Inlines.Add(run);
@@ -1237,7 +1237,7 @@ namespace WpfDebugConsole
                     paragraphConsole.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                     {
                         string text = Encoding.Default.GetString(payload);
-                        string str2 = text + "\n";
+                        string logText = text + "\n";
 
                         string str;
                         if (checkBoxPrintUTCAlt.IsChecked == true)
@@ -1260,7 +1260,7 @@ namespace WpfDebugConsole
                         paragraphConsoleAlt.Inlines.Add(run);
                         run = new Run();
 
-                        run.Text = "CMD:" + command.ToString("X4") + str2;
+                        run.Text = "CMD:" + command.ToString("X4") + logText;
                         run.Foreground = Brushes.Blue;
 
                         paragraphConsoleAlt.Inlines.Add(run);

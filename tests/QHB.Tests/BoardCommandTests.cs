@@ -32,7 +32,7 @@ namespace QHB.Tests
         [Fact]
         public void EachCommandGivesItsFrame()
         {
-            generator.GenerateMessageSartStop(null, new AcqParametersArgs { start = true, samplingFrequency = 256000, chanCount = 4, resolution = 24, filterSel = 2 });
+            generator.GenerateMessageStartStop(null, new AcqParametersArgs { start = true, samplingFrequency = 256000, chanCount = 4, resolution = 24, filterSel = 2 });
             generator.GenerateMessageFirmwareUpdate(null, null);
             generator.GenerateMessageSetBoardTime(null, new DateTimeEventArgs { value = new DateTime(2026, 12, 10, 14, 30, 5) });
             generator.GenerateMessageResetBoardTimeStamp(null, null);
