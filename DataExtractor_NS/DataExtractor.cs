@@ -116,7 +116,7 @@ namespace DataExtractor_NS
         public void ReorganizeAudioDataBloc(object sender, BytesEventArgs arg)
         {
             int payloadsize = 64800;
-            byte[] reorganiseBuffer = new byte[payloadsize];
+            byte[] reorganiseBuffer;
             ReorganizeAudioDataBloc((byte)this._chanCount, (byte)this._resolution, arg.Value.GetRange(731, payloadsize), payloadsize, out reorganiseBuffer);
             OnNewAudioDataListBytesFromExtractor(reorganiseBuffer);
         }
@@ -405,7 +405,7 @@ namespace DataExtractor_NS
         public void ReorganizeAudioDataBlocAsDoubleList(object sender,BytesEventArgs arg)
         {
             byte[] rawBuffer = arg.Value;
-            int maxNbOfSamplePerChannel = 64800 / ((int)this._chanCount * (int)this._resolution / 8);
+            int maxNbOfSamplePerChannel = 64800 / (this._chanCount * this._resolution / 8);
             QHBAudioDatasArgs audioDatas = new QHBAudioDatasArgs();
             audioDatas.deltaT = 1 / this._samplingFrequency;
             byte timestampType = rawBuffer[0];                                                                   // Type de timestamp de la trame
@@ -420,7 +420,7 @@ namespace DataExtractor_NS
                 decalage = 11;
                 byte[] buffer = rawBuffer.GetRange(2, 8);
                 if (BitConverter.IsLittleEndian) Array.Reverse(buffer);
-                timestampValue = (ulong)(BitConverter.ToUInt64(buffer, 0));
+                timestampValue = BitConverter.ToUInt64(buffer, 0);
                 timestampValue = timestampValue * 10;
             }
             else decalage = 1;

@@ -110,8 +110,6 @@ namespace MessageGenerator
             /// </summary>
             /// <param name="sender"></param>
             /// <param name="value"></param>
-            Byte[] aux = new byte[BoardDateTimeConstants.DATETIME_PAYLOAD_SIZE];
-
             OnMessageToQHB(UnitToBoardMessageFunctions.MSG_RESET_BOARD_TIME, 0, null);
         }
 
@@ -122,9 +120,6 @@ namespace MessageGenerator
             /// </summary>
             /// <param name="sender"></param>
             /// <param name="config"></param>
-
-            Byte[] aux = new byte[6];
-
             OnMessageToQHB(UnitToBoardMessageFunctions.MSG_CONFIG_SENSORS_CMD, 0, null);
         }
 

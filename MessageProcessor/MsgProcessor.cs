@@ -16,7 +16,7 @@ namespace MessageProcessor
     {
 
         private System.Timers.Timer tmrComptageMessage;
-        private double _samplingFrequency = (double)512000; // Hz
+        private double _samplingFrequency = 512000; // Hz
         private int _resolution = 24; //bits
         private int _chanCount = 4;
         private double timeStampVirtual = 0.0;
@@ -281,7 +281,6 @@ namespace MessageProcessor
                             lastLightTimeStamp = 0;
                         }
 
-                        List<Data> rawSpeedSamples = new List<Data>();
                         Constants.SensorType sensor = (Constants.SensorType)(payload[0]);
                         byte nbAxes = (payload[1]);
                         byte resSensor = (payload[2]);
@@ -294,7 +293,7 @@ namespace MessageProcessor
                         bytes = payload.GetRange(8, 4);
                         float executionPeriod = bytes.GetFloat();
 
-                        ushort nbSample = (ushort)payload[12];
+                        ushort nbSample = payload[12];
 
                         int nbOctetParEchantillonOdo = ((resSensor * scale) / 8) + 4;
 
@@ -328,7 +327,7 @@ namespace MessageProcessor
                                             {
                                                 mean += (int)accelTimeStamp.ElementAt(j);
                                             }
-                                            mean /= (int)accelTimeStamp.Count();
+                                            mean /= accelTimeStamp.Count();
                                         }
 
                                         if (lastAccelTimeStamp >= 500000000)
@@ -508,11 +507,11 @@ namespace MessageProcessor
                         try
                         {
                             Utilities.GPSDatas gpsDatas = new GPSDatas();
-                            ushort msOfSecond = (ushort)(BitConverter.ToUInt16(payload, 3));
+                            ushort msOfSecond = BitConverter.ToUInt16(payload, 3);
                             if (msOfSecond > 999)
                                 msOfSecond = 0;
 
-                            gpsDatas.dateOfFix = new DateTime((int)payload[7], (int)payload[6], (int)payload[5], (int)payload[0], (int)payload[1], (int)payload[2], (int)msOfSecond);
+                            gpsDatas.dateOfFix = new DateTime(payload[7], payload[6], payload[5], payload[0], payload[1], payload[2], msOfSecond);
                             gpsDatas.fix = (BitConverter.ToBoolean(payload, 8));
                             gpsDatas.fixQuality = (payload[9]);
                             gpsDatas.latitude = BitConverter.ToSingle(payload, 10);

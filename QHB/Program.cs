@@ -38,7 +38,7 @@ namespace QHB
         static string additionnalDatasPath;
 
         static Thread interfaceThread;
-        static Thread recorderSplitterThread = recorderSplitterThread = new Thread(() =>
+        static Thread recorderSplitterThread = new Thread(() =>
         {   
             while (true)
             {

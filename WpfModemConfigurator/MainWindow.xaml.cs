@@ -42,8 +42,7 @@ namespace WpfModemConfigurator
         {
             if (!string.IsNullOrEmpty(output))
             {
-                var numberPlain = DecryptStringFromBytes_Aes(encrypted, myAes.Key, myAes.IV);
-                textBlockTestOut.Text = numberPlain;
+                textBlockTestOut.Text = DecryptStringFromBytes_Aes(encrypted, myAes.Key, myAes.IV);
             }
         }
 

@@ -63,7 +63,7 @@ namespace WpfSpectrumAnalyzerControlNS
 
             _transform = new FFT2();
 
-            Init(LogFFTWindowSize, 2);
+            Init(LogFFTWindowSize, ZeroPaddingFactor);
 
 
             // create parallel thread for FFT real time processing
@@ -340,8 +340,7 @@ namespace WpfSpectrumAnalyzerControlNS
         public override string FormatCursorLabel(IComparable dataValue)
         {
             var date = Convert.ToInt32(dataValue);
-            string formattedString1 = "";
-            return formattedString1;
+            return "";
         }
     }
 
