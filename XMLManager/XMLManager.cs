@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using Constants;
 
@@ -34,19 +35,19 @@ namespace XMLManager
             node.Attributes.Append(attr);
             
             attr = doc.CreateAttribute("TimeStamp");
-            attr.Value = timeStamp.ToString();
+            attr.Value = timeStamp.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("ACCX");
-            attr.Value = accX.ToString();
+            attr.Value = accX.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("ACCY");
-            attr.Value = accY.ToString();
+            attr.Value = accY.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("ACCZ");
-            attr.Value = accZ.ToString();
+            attr.Value = accZ.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             return node;
@@ -62,19 +63,19 @@ namespace XMLManager
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("TimeStamp");
-            attr.Value = timeStamp.ToString();
+            attr.Value = timeStamp.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("GYRX");
-            attr.Value = gyrX.ToString();
+            attr.Value = gyrX.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("GYRY");
-            attr.Value = gyrY.ToString();
+            attr.Value = gyrY.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("GYRZ");
-            attr.Value = gyrZ.ToString();
+            attr.Value = gyrZ.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             return node;
@@ -90,19 +91,19 @@ namespace XMLManager
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("TimeStamp");
-            attr.Value = timeStamp.ToString();
+            attr.Value = timeStamp.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("MAGX");
-            attr.Value = magX.ToString();
+            attr.Value = magX.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("MAGY");
-            attr.Value = magY.ToString();
+            attr.Value = magY.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("MAGZ");
-            attr.Value = magZ.ToString();
+            attr.Value = magZ.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             return node;
@@ -118,11 +119,11 @@ namespace XMLManager
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("TimeStamp");
-            attr.Value = timeStamp.ToString();
+            attr.Value = timeStamp.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("PRESS");
-            attr.Value = pressure.ToString();
+            attr.Value = pressure.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             return node;
@@ -138,11 +139,11 @@ namespace XMLManager
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("TimeStamp");
-            attr.Value = timeStamp.ToString();
+            attr.Value = timeStamp.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("TEMP");
-            attr.Value = temperature.ToString();
+            attr.Value = temperature.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             return node;
@@ -158,15 +159,15 @@ namespace XMLManager
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("TimeStamp");
-            attr.Value = timeStamp.ToString();
+            attr.Value = timeStamp.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("CH0");
-            attr.Value = ch0.ToString();
+            attr.Value = ch0.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("CH1");
-            attr.Value = ch1.ToString();
+            attr.Value = ch1.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             return node;
@@ -179,7 +180,7 @@ namespace XMLManager
             XmlAttribute attr;
 
             attr = doc.CreateAttribute("DateOfFix");
-            attr.Value = dateOfFix.ToString();
+            attr.Value = dateOfFix.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("Fix");
@@ -191,23 +192,23 @@ namespace XMLManager
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("Latitude");
-            attr.Value = latitude.ToString() + latDirection.ToString();
+            attr.Value = latitude.ToString(CultureInfo.InvariantCulture) + latDirection.ToString();
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("Longitude");
-            attr.Value = longitude.ToString() + longDirection.ToString();
+            attr.Value = longitude.ToString(CultureInfo.InvariantCulture) + longDirection.ToString();
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("Speed");
-            attr.Value = speed.ToString();
+            attr.Value = speed.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("Angle");
-            attr.Value = angle.ToString();
+            attr.Value = angle.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("Altitude");
-            attr.Value = altitude.ToString();
+            attr.Value = altitude.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             attr = doc.CreateAttribute("Satellites");
@@ -228,7 +229,7 @@ namespace XMLManager
             XmlAttribute attr;
 
             attr = doc.CreateAttribute("TimeStampNS");
-            attr.Value = gpsPPSns.ToString();
+            attr.Value = gpsPPSns.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
 
@@ -241,7 +242,7 @@ namespace XMLManager
             XmlAttribute attr;
 
             attr = doc.CreateAttribute("TimeStampNS");
-            attr.Value = PPSns.ToString();
+            attr.Value = PPSns.ToString(CultureInfo.InvariantCulture);
             node.Attributes.Append(attr);
 
             return node;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -89,6 +90,18 @@ namespace QHB.Tests
             Assert.Equal(1 / 16000.0, audio.chan1Samples[1].X - audio.chan1Samples[0].X, 9);
             Assert.Equal("<data><Accel ID=\"0\" TimeStamp=\"40\" ACCX=\"4\" ACCY=\"0\" ACCZ=\"-4\" /><Pressure ID=\"0\" TimeStamp=\"41\" PRESS=\"2.5\" /><GPS_PPS TimeStampNS=\"70\" /></data>",
                 xmlDoc.OuterXml);
+
+            // le fichier XML se lit de la même façon quel que soit le séparateur décimal de la machine
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            try
+            {
+                Assert.Equal("2.5", XmlManager.AddPressureData(0, 41, 2.5, xmlDoc).GetAttribute("PRESS"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
