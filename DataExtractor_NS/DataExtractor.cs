@@ -450,7 +450,7 @@ namespace DataExtractor_NS
                                     break;
                                 case 3:
                                     int value24 = rawBuffer[offset + j * 3 + 2] << 16 | rawBuffer[offset + j * 3 + 1] << 8 | rawBuffer[offset + j * 3];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     double adu24 = (double)value24 / 8388608;
                                     audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
                                     break;
@@ -483,12 +483,12 @@ namespace DataExtractor_NS
                                     break;
                                 case 3:
                                     int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     double adu24 = (double)value24 / 8388608;
                                     audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual , adu24));
 
                                     value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608 ;
                                     audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual , adu24));
                                     break;
@@ -527,17 +527,17 @@ namespace DataExtractor_NS
                                     break;
                                 case 3:
                                     int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     double adu24 = (double)value24 / 8388608;
                                     audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
@@ -582,22 +582,22 @@ namespace DataExtractor_NS
                                     break;
                                 case 3:
                                     int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     double adu24 = (double)value24 / 8388608;
                                     audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
@@ -648,27 +648,27 @@ namespace DataExtractor_NS
                                     break;
                                 case 3:
                                     int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     double adu24 = (double)value24 / 8388608;
                                     audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
@@ -725,32 +725,32 @@ namespace DataExtractor_NS
                                     break;
                                 case 3:
                                     int value24 = rawBuffer[offset + j * resolutionByte + 2] << 16 | rawBuffer[offset + j * resolutionByte + 1] << 8 | rawBuffer[offset + j * resolutionByte]; 
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     double adu24 = (double)value24 / 8388608;
                                     audioDatas.chan1Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan2Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 2 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan3Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 3 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan4Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 4 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan5Samples.Add(new PointD(this.timeStampVirtual, adu24));
 
                                     value24 = rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 2] << 16 | rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte + 1] << 8 | rawBuffer[offset + 5 * maxNbOfSamplePerChannel * resolutionByte + j * resolutionByte];
-                                    if (value24 > 8388608) value24 -= 16777216;
+                                    if (value24 >= 8388608) value24 -= 16777216;
                                     adu24 = (double)value24 / 8388608;
                                     audioDatas.chan6Samples.Add(new PointD(this.timeStampVirtual, adu24));
 

@@ -105,6 +105,20 @@ namespace QHB.Tests
         }
 
         [Fact]
+        public void TwentyFourBitSamplesKeepTheirSign()
+        {
+            QHBAudioDatasArgs audio = null;
+            extractor.OnNewAudioDataListDoubleFromExtractorGeneratedEvent += (s, e) => audio = e;
+            extractor.OnParametersChanged(null, new QHBStatusEventArgs { samplingFreq = 16000, nbChanUsed = 1, resolution = 24 });
+            byte[] packet = new byte[65531];
+            new byte[] { 0x00, 0x00, 0x80, 0xFF, 0xFF, 0x7F, 0x00, 0x00, 0x40 }.CopyTo(packet, 731);   // little-endian
+
+            extractor.ReorganizeAudioDataBlocAsDoubleList(null, new BytesEventArgs { Value = packet });
+
+            Assert.Equal(new[] { -1, 8388607 / 8388608.0, 0.5 }, audio.chan1Samples.Take(3).Select(p => p.Y));
+        }
+
+        [Fact]
         public void PlanarBlockIsInterleaved()
         {
             // 3 voies 24 bits, 2 échantillons par voie
