@@ -51,6 +51,8 @@ namespace MessageGenerator
 
             if (fileContentSize > packetPayloadLength - sizeofFileName - 1)
             {
+                if (sizeofFileName >= packetPayloadLength - 1)   // no room left for the content in a packet
+                    throw new ArgumentException("File name too long to be sent with its content", nameof(e));
                 do
                 {
                     int packetSize = Math.Min(packetPayloadLength, fileContentSize + sizeofFileName + 1);

@@ -101,7 +101,16 @@ namespace WpfQHB_Interface
         {
             OpenFileDialog dialog = new OpenFileDialog() { Filter = "Text files (*.txt;*.cfg)|*.txt;*.cfg|All files (*.*)|*.*" };
             if (dialog.ShowDialog() == true)
-                OnFileCreateFromInterfaceEvent?.Invoke(this, new FileParametersArgs() { fileName = Path.GetFileName(dialog.FileName), fileContent = File.ReadAllText(dialog.FileName) });
+            {
+                try
+                {
+                    OnFileCreateFromInterfaceEvent?.Invoke(this, new FileParametersArgs() { fileName = Path.GetFileName(dialog.FileName), fileContent = File.ReadAllText(dialog.FileName) });
+                }
+                catch (ArgumentException ex)
+                {
+                    MessageBox.Show("File not sent: " + ex.Message, "File", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }
+            }
         }
 
         private void buttonResetTimeStamp_Click(object sender, RoutedEventArgs e)

@@ -74,6 +74,12 @@ namespace QHB.Tests
                 joined.Append(Encoding.ASCII.GetString(payload, 8, payload.Length - 8));
             }
             Assert.Equal(content, joined.ToString());
+
+            // un nom qui remplit le paquet ne laisse pas de place au contenu : refusé avant tout envoi
+            frames.Clear();
+            generator.OnMessageToQHBGeneratedEvent += (s, e) => Assert.True(frames.Count < 10, "endless packets");
+            Assert.Throws<ArgumentException>(() => generator.GenerateMessageFileCreate(null, new FileParametersArgs { fileName = new string('n', 121), fileContent = "X=1" }));
+            Assert.Empty(frames);
         }
     }
 }
