@@ -44,9 +44,14 @@ namespace QHB
             {
                 if(acquisitionStatus.start && dtBeginingCurrentAcquisition.Add(new TimeSpan(0, acquisitionStatus.fileDurationMinutes, 0)) < DateTime.Now)
                 {
-                    StopAcquisition();
-                    Thread.Sleep(100);
-                    StartAcquisition();
+                    //on the window's thread, like the user's start/stop, so that one never runs into the other
+                    qhbInterface.Dispatcher.Invoke(() =>
+                    {
+                        if (!acquisitionStatus.start) return;   // stopped by the user meanwhile
+                        StopAcquisition();
+                        Thread.Sleep(100);
+                        StartAcquisition();
+                    });
                 }
                 Thread.Sleep(1000);
             }
