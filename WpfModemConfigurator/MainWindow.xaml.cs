@@ -266,9 +266,14 @@ namespace WpfModemConfigurator
 
             if (loadFileDialog.ShowDialog() == true)
             {
-                using (FileStream fs = new FileStream(loadFileDialog.FileName, FileMode.Open))
+                using (FileStream fs = new FileStream(loadFileDialog.FileName, FileMode.Open, FileAccess.Read))
                 {
                     iv = new byte[myAes.IV.Length];
+                    if (fs.Length <= iv.Length)   // no cipher after the IV: not a configuration file
+                    {
+                        MessageBox.Show("Error: Invalid File", "Decryption ERROR");
+                        return;
+                    }
                     cipher = new byte[fs.Length - iv.Length];
                     fs.Read(iv, 0, iv.Length);
                     fs.Read(cipher, 0, (int)(fs.Length - iv.Length));
