@@ -148,7 +148,7 @@ namespace WpfSpectrumAnalyzerControlNS
                 {
                     if (dataSerieIndex >= realTemporalSerieA.Length) dataSerieIndex = 0;   // safety mechanism
                     realTemporalSerieA[dataSerieIndex] = realSerie[i];
-                    if (dataSerieIndex++ >= FFTWindowSize)
+                    if (++dataSerieIndex >= FFTWindowSize)
                     {
                         int startIndex = (int)((1 - overlappingFactor) * (FFTWindowSize - 1));
                         Array.Copy(realTemporalSerieA, startIndex, realTemporalSerieB, 0, (FFTWindowSize - 1) - startIndex);
@@ -162,7 +162,7 @@ namespace WpfSpectrumAnalyzerControlNS
                 {
                     if (dataSerieIndex >= realTemporalSerieB.Length) dataSerieIndex = 0;  // safety mechanism
                     realTemporalSerieB[dataSerieIndex] = realSerie[i];
-                    if (dataSerieIndex++ >= FFTWindowSize)
+                    if (++dataSerieIndex >= FFTWindowSize)
                     {
                         int startIndex = (int)((1 - overlappingFactor) * (FFTWindowSize - 1));
                         Array.Copy(realTemporalSerieB, startIndex, realTemporalSerieA, 0, (FFTWindowSize - 1) - startIndex);
