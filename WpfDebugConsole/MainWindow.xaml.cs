@@ -377,7 +377,7 @@ namespace WpfDebugConsole
                                     text = "HIGH(X428)";
                                     break;
                                 case 48:
-                                    text = "LOW(X9876)";
+                                    text = "MAX(X9876)";
                                     break;
                             }
                             labelLightGain.Content = "Gain: " + text;
@@ -561,16 +561,19 @@ namespace WpfDebugConsole
                                     paragraphConsole.Inlines.Add(run);
                                 }
                             }
-                            else if (logText.Contains("ERROR") && printERROR == true)
+                            else if (logText.Contains("ERROR"))
                             {
-                                produceOutput = true;
-                                paragraphConsole.Inlines.Add(run2);
-                                run = new Run();
+                                if (printERROR == true)
+                                {
+                                    produceOutput = true;
+                                    paragraphConsole.Inlines.Add(run2);
+                                    run = new Run();
 
-                                run.Text = logText;
-                                run.FontWeight = FontWeights.Bold;
-                                run.Foreground = Brushes.Red;
-                                paragraphConsole.Inlines.Add(run);
+                                    run.Text = logText;
+                                    run.FontWeight = FontWeights.Bold;
+                                    run.Foreground = Brushes.Red;
+                                    paragraphConsole.Inlines.Add(run);
+                                }
                             }
                             else
                             {
@@ -631,12 +634,11 @@ namespace WpfDebugConsole
 
                         if (lastStatus != status)
                         {
-
+                            lastStatus = status;   // set here, on the reading thread, so that the next identical status is not printed again
 
 
                             paragraphConsole.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                             {
-                                lastStatus = status;
                                 string logText = status + "\n";
                                 string str;
                                 if (checkBoxPrintUTC.IsChecked == true)
@@ -1096,10 +1098,10 @@ namespace WpfDebugConsole
 
                         if (lastStatusAlt != status)
                         {
+                            lastStatusAlt = status;   // set here, on the reading thread, so that the next identical status is not printed again
 
                             paragraphConsole.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                             {
-                                lastStatusAlt = status;
                                 string logText = status + "\n";
                                 string str;
                                 if (checkBoxPrintUTCAlt.IsChecked == true)
