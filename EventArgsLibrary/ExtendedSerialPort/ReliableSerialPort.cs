@@ -55,6 +55,7 @@ namespace ExtendedSerialPort
 
         public new void Close()
         {
+            timerConnection.Stop();   // no more tries: the caller closed the port
             IsSerialPortConnected = false;
             base.Close();
         }
